@@ -76,8 +76,6 @@ namespace eyeRelax
 
             SetProcessWorkingSetSize(System.Diagnostics.Process.GetCurrentProcess().Handle, -1, -1);
 
-            InstanceCheckMutex = null;
-
             Microsoft.Win32.SystemEvents.PowerModeChanged += SystemEvents_PowerModeChanged;
 
             MyNotifyIcon = new Forms.NotifyIcon();
@@ -85,6 +83,7 @@ namespace eyeRelax
 
             MyNotifyIcon.Text = "PandaRelax";
             MyNotifyIcon.DoubleClick += new System.EventHandler(this.MenuColorOnClick2);
+            MyNotifyIcon.MouseClick += new Forms.MouseEventHandler(this.MyNotifyIcon_MouseClick);
 
             Forms.ContextMenu cm_MyContextMenu = new Forms.ContextMenu();
             cm_MyContextMenu.MenuItems.Add("Сделать перерыв сейчас", new EventHandler(this.PererivNow));
@@ -1577,7 +1576,7 @@ namespace eyeRelax
             int delayMinutes = 3;
             if (this.uslPereriv || this.uslKorPereriv)
             {
-                this.datePererivLast = DateTime.Now.AddMinutes(delayMinutes - (int)timePererivTime);
+                this.datePererivLast = DateTime.Now.AddMinutes(delayMinutes - (this.uslKorPereriv ? this.timeKorPereriv : this.timePereriv));
                 this.mainTimerPereriv = new System.Windows.Threading.DispatcherTimer();
                 this.mainTimerPereriv.Interval = new TimeSpan(0, delayMinutes, 0);
                 this.mainTimerPereriv.Tick += this.MenuColorOnClick;
