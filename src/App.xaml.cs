@@ -33,7 +33,7 @@ namespace eyeRelax
 
             byte[] bytes = (byte[])rm.GetObject(dllName);
 
-            return Assembly.Load(bytes);
+            return bytes == null ? null : Assembly.Load(bytes);
         }
     }
 }
