@@ -82,13 +82,13 @@ namespace eyeRelax
             MyNotifyIcon.Icon = new System.Drawing.Icon(System.Windows.Application.GetResourceStream(new Uri("/icon.ico", UriKind.Relative)).Stream);
 
             MyNotifyIcon.Text = "PandaRelax";
-            MyNotifyIcon.DoubleClick += new System.EventHandler(this.MenuColorOnClick2);
+            MyNotifyIcon.DoubleClick += new System.EventHandler(this.MenuSettings_Click);
             MyNotifyIcon.MouseClick += new Forms.MouseEventHandler(this.MyNotifyIcon_MouseClick);
 
             Forms.ContextMenu cm_MyContextMenu = new Forms.ContextMenu();
             cm_MyContextMenu.MenuItems.Add("Сделать перерыв сейчас", new EventHandler(this.PererivNow));
-            cm_MyContextMenu.MenuItems.Add("Настройки", new EventHandler(this.MenuColorOnClick2));
-            cm_MyContextMenu.MenuItems.Add("Выход", new EventHandler(this.MenuColorOnClick1));
+            cm_MyContextMenu.MenuItems.Add("Настройки", new EventHandler(this.MenuSettings_Click));
+            cm_MyContextMenu.MenuItems.Add("Выход", new EventHandler(this.MenuExit_Click));
             MyNotifyIcon.ContextMenu = cm_MyContextMenu;
 
             MainGrid.Visibility = System.Windows.Visibility.Collapsed;
@@ -227,7 +227,7 @@ namespace eyeRelax
             {
                 this.mainTimer888.Stop();
             }
-            MenuColorOnClick2(null, null);
+            MenuSettings_Click(null, null);
             if (this.win != null)
             {
                 this.win.Save();
@@ -309,7 +309,7 @@ namespace eyeRelax
                 this.datePererivLast = DateTime.Now;
                 // With short breaks on, this timer always runs at the short interval. Long breaks
                 // are reached by counting: each tick adds timeKorPereriv to stepTime in
-                // MenuColorOnClickba until it reaches timePereriv. Only with short breaks off does
+                // StartPereriv until it reaches timePereriv. Only with short breaks off does
                 // it run at the long interval. Fractional minutes are truncated.
                 double interval = this.timeKorPereriv;
                 if (this.uslPereriv && !this.uslKorPereriv)
@@ -318,7 +318,7 @@ namespace eyeRelax
                 }
                 this.mainTimerPereriv = new System.Windows.Threading.DispatcherTimer();
                 this.mainTimerPereriv.Interval = new TimeSpan(0, (int)interval, 0);
-                this.mainTimerPereriv.Tick += this.MenuColorOnClick;
+                this.mainTimerPereriv.Tick += this.MainTimerPereriv_Tick;
                 this.mainTimerPereriv.Start();
             }
             if (this.uslPereriv && this.uslNapominaniePereriv)
@@ -335,12 +335,12 @@ namespace eyeRelax
                 }
                 this.mainTimerPererivNapominanie = new System.Windows.Threading.DispatcherTimer();
                 this.mainTimerPererivNapominanie.Interval = new TimeSpan(0, 0, (int)(remaining * 60 - this.timeNapominaniePereriv));
-                this.mainTimerPererivNapominanie.Tick += this.MenuColorOnClickUvedomlenie;
+                this.mainTimerPererivNapominanie.Tick += this.MainTimerPererivNapominanie_Tick;
                 this.mainTimerPererivNapominanie.Start();
             }
          }
 
-       private void MenuColorOnClickUvedomlenie(object obj, EventArgs ea)
+       private void MainTimerPererivNapominanie_Tick(object obj, EventArgs ea)
         {
             // If there has been no input for minuteAdd minutes, the reminder is not shown. Timers
             // pause instead and restart from scratch on the next input.
@@ -399,7 +399,7 @@ namespace eyeRelax
         /// <summary>
         /// Only one settings window exists at a time; any previous one is closed first.
         /// </summary>
-        private void MenuColorOnClick2(object obj, EventArgs ea)
+        private void MenuSettings_Click(object obj, EventArgs ea)
         {
             if (this.win != null)
             {
@@ -429,20 +429,20 @@ namespace eyeRelax
             // With only long breaks enabled, "break now" always means a long break.
             if (this.uslPereriv && !this.uslKorPereriv)
             {
-                this.MenuColorOnClickba(true);
+                this.StartPereriv(true);
                 return;
             }
             // stepTime is raised by one short interval only while timerStart runs, so the reminder
             // is scheduled as if this break were already counted. The raise is taken back before
-            // MenuColorOnClickba adds the interval again. Example: long 60, short 20, stepTime 20:
+            // StartPereriv adds the interval again. Example: long 60, short 20, stepTime 20:
             // timerStart sees 40, the reminder fires after 1180 s, and stepTime ends at 40.
             this.stepTime += (int)this.timeKorPereriv;
             this.timerStart();
             this.stepTime -= (int)this.timeKorPereriv;
-            this.MenuColorOnClickba();
+            this.StartPereriv();
         }
 
-        private void MenuColorOnClick(object obj, EventArgs ea)
+        private void MainTimerPereriv_Tick(object obj, EventArgs ea)
         {
             if (DateTime.Now > this.dateMouseLastClick.AddMinutes(this.minuteAdd))
             {
@@ -459,10 +459,10 @@ namespace eyeRelax
             }
             if (this.uslPereriv && !this.uslKorPereriv)
             {
-                this.MenuColorOnClickba(true);
+                this.StartPereriv(true);
                 return;
             }
-            this.MenuColorOnClickba();
+            this.StartPereriv();
         }
 
         /// <summary>
@@ -470,18 +470,18 @@ namespace eyeRelax
         /// and null counts one more short interval. The long break wins whenever the count reaches
         /// timePereriv.
         /// </summary>
-        public void MenuColorOnClickba(bool? uslovieRRRRRR = default(bool?))
+        public void StartPereriv(bool? longPereriv = default(bool?))
         {
             SetProcessWorkingSetSize(System.Diagnostics.Process.GetCurrentProcess().Handle, -1, -1);
             if (this.mainTimer != null)
             {
                 this.mainTimer.Stop();
             }
-            if (uslovieRRRRRR == true)
+            if (longPereriv == true)
             {
                 this.stepTime = (int)this.timePereriv;
             }
-            else if (uslovieRRRRRR == false)
+            else if (longPereriv == false)
             {
                 this.stepTime = 0;
             }
@@ -1011,7 +1011,7 @@ namespace eyeRelax
             }
         }
 
-        private void MenuColorOnClick1(object obj, EventArgs ea)
+        private void MenuExit_Click(object obj, EventArgs ea)
         {
             // The tray icon is disposed before exit so it does not stay in the notification area
             // after the process ends.
@@ -1579,14 +1579,14 @@ namespace eyeRelax
                 this.datePererivLast = DateTime.Now.AddMinutes(delayMinutes - (this.uslKorPereriv ? this.timeKorPereriv : this.timePereriv));
                 this.mainTimerPereriv = new System.Windows.Threading.DispatcherTimer();
                 this.mainTimerPereriv.Interval = new TimeSpan(0, delayMinutes, 0);
-                this.mainTimerPereriv.Tick += this.MenuColorOnClick;
+                this.mainTimerPereriv.Tick += this.MainTimerPereriv_Tick;
                 this.mainTimerPereriv.Start();
             }
             if (this.uslPereriv && this.uslNapominaniePereriv)
             {
                 this.mainTimerPererivNapominanie = new System.Windows.Threading.DispatcherTimer();
                 this.mainTimerPererivNapominanie.Interval = new TimeSpan(0, 0, (int)(delayMinutes * 60 - this.timeNapominaniePereriv));
-                this.mainTimerPererivNapominanie.Tick += this.MenuColorOnClickUvedomlenie;
+                this.mainTimerPererivNapominanie.Tick += this.MainTimerPererivNapominanie_Tick;
                 this.mainTimerPererivNapominanie.Start();
             }
         }

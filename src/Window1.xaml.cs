@@ -253,7 +253,7 @@ namespace eyeRelax
                 // The flag is on only for this call and then restored, so the saved short-break
                 // setting stays off.
                 mw.uslKorPereriv = true;
-                mw.MenuColorOnClickba(false);
+                mw.StartPereriv(false);
                 mw.uslKorPereriv = false;
             }
             else
@@ -265,7 +265,7 @@ namespace eyeRelax
                 
                 mw.timerStart();
                 mw.stepTime -= (int)mw.timeKorPereriv;
-                mw.MenuColorOnClickba(false);
+                mw.StartPereriv(false);
             }
 
 
@@ -281,12 +281,12 @@ namespace eyeRelax
                 // The flag is on only for this call and then restored, so the saved long-break
                 // setting stays off.
                 mw.uslPereriv = true;
-                mw.MenuColorOnClickba(true);
+                mw.StartPereriv(true);
                 mw.uslPereriv = false;
             }
             else
             {
-                mw.MenuColorOnClickba(true);
+                mw.StartPereriv(true);
             }
             
             StartTimer(mw);
