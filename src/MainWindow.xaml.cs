@@ -53,7 +53,7 @@ namespace eyeRelax
 
         private Random rnd = new Random();
 
-        private bool uslovie111 = true;
+        private bool eyelidsOpen = true;
 
         private bool isleftrightuslstart;
         private bool leftrightusl;
@@ -532,7 +532,7 @@ namespace eyeRelax
                     this.isMarguslstart = false;
                     this.isLongMarguslstart = false;
                     this.isleftrightuslstart = false;
-                    this.DA15_Completed(null, null);
+                    this.UpDown_Completed(null, null);
                 }
                 else if (exercise == 1 && !this.uslStart)
                 {
@@ -542,11 +542,11 @@ namespace eyeRelax
                     this.isMarguslstart = false;
                     this.isLongMarguslstart = false;
                     this.isleftrightuslstart = false;
-                    this.DA111_Completed(null, null);
+                    this.Around_Completed(null, null);
                 }
                 else if (exercise == 2)
                 {
-                    // Blink and squint start no animation here. DA_Completed picks them up from
+                    // Blink and squint start no animation here. Swing_Completed picks them up from
                     // the flags on the next swing.
                     this.TextBlock2.Text = "Короткий перерыв! Поморгайте глазами.";
                     this.isupdownuslstart = false;
@@ -576,7 +576,7 @@ namespace eyeRelax
                     this.isMarguslstart = false;
                     this.isLongMarguslstart = false;
                     this.isleftrightuslstart = true;
-                    this.DA14_Completed(null, null);
+                    this.LeftRight_Completed(null, null);
                 }
                 // The short-break duration is used directly as seconds, while the long one at
                 // timerCurent above is multiplied by 60.
@@ -591,7 +591,7 @@ namespace eyeRelax
                 this.SecondGrid.Visibility = System.Windows.Visibility.Collapsed;
                 DoubleAnimation da = new DoubleAnimation(-chislo, timeT);
                 // Each DoubleAnimation here sets only To, so it starts from the current angle. da3
-                // finishing calls DA_Completed, which builds the next swing and hooks itself
+                // finishing calls Swing_Completed, which builds the next swing and hooks itself
                 // again. This endless chain is what keeps the panda moving during a break.
                 da.AccelerationRatio = 0.15;
                 da.DecelerationRatio = 0.15;
@@ -624,11 +624,11 @@ namespace eyeRelax
 
                 DoubleAnimation da3 = new DoubleAnimation((double)chislo, timeT);
                 // chislo changes sign after da3 has taken its value, so the next swing goes the
-                // other way. Example: chislo -1 sends the face to -1°, and the next DA_Completed
-                // sends it to +1°.
+                // other way. Example: chislo -1 sends the face to -1°, and the next
+                // Swing_Completed sends it to +1°.
                 chislo = -chislo;
 
-                da3.Completed += DA_Completed;
+                da3.Completed += Swing_Completed;
                 da3.AccelerationRatio = 0.35;
                 da3.DecelerationRatio = 0.35;
                 this.RotateFace.BeginAnimation(RotateTransform.AngleProperty, da3, HandoffBehavior.SnapshotAndReplace);
@@ -661,11 +661,11 @@ namespace eyeRelax
 
         private int chislo = -1;
 
-        private void DA_Completed(object sender, EventArgs e)
+        private void Swing_Completed(object sender, EventArgs e)
         {
             SetProcessWorkingSetSize(System.Diagnostics.Process.GetCurrentProcess().Handle, -1, -1);
             // The swing chain stops here. Once MainGrid is collapsed, no new animation is started,
-            // so nothing calls DA_Completed again.
+            // so nothing calls Swing_Completed again.
             if (this.MainGrid.Visibility != System.Windows.Visibility.Collapsed)
             {
                 // Scale factor that fits the pixel offsets below to the screen. It uses the
@@ -674,16 +674,16 @@ namespace eyeRelax
                 koeficentZoom = this.GridFace.ActualHeight < this.GridFace.ActualWidth ? this.GridFace.ActualHeight / 1161.6 : this.GridFace.ActualWidth / 1161.6;
 
                 rnd = new Random();
-                // Blink and squint run only while the uslovie111 gate is open. The gate closes at
+                // Blink and squint run only while the eyelidsOpen gate is open. The gate closes at
                 // the start of a cycle and reopens only when the close and open chain ends in
-                // DA14_Completed1 or DA14_Completed3. Other exercises get a random extra blink at
-                // a 1 in 5 chance per swing.
-                if ((this.isMarguslstart && this.uslovie111) || ((this.isLongMarguslstart && this.uslovie111) || (!this.isMarguslstart && !this.isLongMarguslstart && rnd.Next(0, 5) == 0)))
+                // BlinkOpened_Completed or SquintOpened_Completed. Other exercises get a random
+                // extra blink at a 1 in 5 chance per swing.
+                if ((this.isMarguslstart && this.eyelidsOpen) || ((this.isLongMarguslstart && this.eyelidsOpen) || (!this.isMarguslstart && !this.isLongMarguslstart && rnd.Next(0, 5) == 0)))
                 {
 
                     if (this.isMarguslstart || this.isLongMarguslstart)
                     {
-                        this.uslovie111 = false;
+                        this.eyelidsOpen = false;
                     }
                     DoubleAnimation da11 = new DoubleAnimation();
                     da11.Duration = timeTGlas;
@@ -698,7 +698,7 @@ namespace eyeRelax
                     da13.From = 0;
                     da13.To = 110 * koeficentZoom;
                     DoubleAnimation da14 = new DoubleAnimation();
-                    da14.Completed += DA11_Completed;
+                    da14.Completed += EyesClosed_Completed;
                     da14.Duration = timeTGlas;
                     da14.From = 0;
                     da14.To = -86 * koeficentZoom;
@@ -822,7 +822,7 @@ namespace eyeRelax
 
                 da3.AccelerationRatio = 0.35;
                 da3.DecelerationRatio = 0.35;
-                da3.Completed += DA_Completed;
+                da3.Completed += Swing_Completed;
                 this.RotateFace.BeginAnimation(RotateTransform.AngleProperty, da3, HandoffBehavior.SnapshotAndReplace);
             }
             SetProcessWorkingSetSize(System.Diagnostics.Process.GetCurrentProcess().Handle, -1, -1);
@@ -865,10 +865,10 @@ namespace eyeRelax
         /// <summary>
         /// Second phase of the eyelid animation. Only da14 carries Completed, which is fine because
         /// all four share one duration. A blink reopens over 0.7 s and then reopens the gate. A
-        /// long squint holds the closed offsets for 2 s and then continues in DA14_Completed2. A
-        /// random blink reopens in 0.15 s.
+        /// long squint holds the closed offsets for 2 s and then continues in
+        /// SquintHeld_Completed. A random blink reopens in 0.15 s.
         /// </summary>
-        private void DA11_Completed(object sender, EventArgs e)
+        private void EyesClosed_Completed(object sender, EventArgs e)
         {
             SetProcessWorkingSetSize(System.Diagnostics.Process.GetCurrentProcess().Handle, -1, -1);
             DoubleAnimation da11 = new DoubleAnimation();
@@ -884,7 +884,7 @@ namespace eyeRelax
                 da11.To = 0;
                 da12.To = 0;
                 da13.To = 0;
-                da14.Completed += DA14_Completed1;
+                da14.Completed += BlinkOpened_Completed;
                 da14.To = 0;
                 da11.AccelerationRatio = 0.99;
                 da12.AccelerationRatio = 0.99;
@@ -899,7 +899,7 @@ namespace eyeRelax
             }
             else if (this.isLongMarguslstart)
             {
-                da14.Completed += DA14_Completed2;
+                da14.Completed += SquintHeld_Completed;
 
                 TimeSpan timeTGlas1 = TimeSpan.FromSeconds(2);
                 da11.To = 122 * koeficentZoom;
@@ -916,7 +916,7 @@ namespace eyeRelax
                 da11.To = 0;
                 da12.To = 0;
                 da13.To = 0;
-                da14.Completed += DA14_Completed1;
+                da14.Completed += BlinkOpened_Completed;
                 da14.To = 0;
             }
             this.TranslateLeftUp.BeginAnimation(TranslateTransform.YProperty, da11, HandoffBehavior.SnapshotAndReplace);
@@ -928,9 +928,9 @@ namespace eyeRelax
 
         /// <summary>
         /// Opening phase of the long squint: 1 s back to 0, weighted toward a late slowdown.
-        /// DA14_Completed3 then reopens the blink gate.
+        /// SquintOpened_Completed then reopens the blink gate.
         /// </summary>
-        private void DA14_Completed2(object sender, EventArgs e)
+        private void SquintHeld_Completed(object sender, EventArgs e)
         {
             SetProcessWorkingSetSize(System.Diagnostics.Process.GetCurrentProcess().Handle, -1, -1);
             DoubleAnimation daq1 = new DoubleAnimation();
@@ -940,7 +940,7 @@ namespace eyeRelax
             daq1.To = 0;
             daq2.To = 0;
             daq3.To = 0;
-            daq4.Completed += DA14_Completed3;
+            daq4.Completed += SquintOpened_Completed;
             daq4.To = 0;
             daq1.AccelerationRatio = 0.7;
             daq2.AccelerationRatio = 0.7;
@@ -962,14 +962,14 @@ namespace eyeRelax
             SetProcessWorkingSetSize(System.Diagnostics.Process.GetCurrentProcess().Handle, -1, -1);
         }
 
-        private void DA14_Completed3(object sender, EventArgs e)
+        private void SquintOpened_Completed(object sender, EventArgs e)
         {
-            this.uslovie111 = true;
+            this.eyelidsOpen = true;
         }
 
-        private void DA14_Completed1(object sender, EventArgs e)
+        private void BlinkOpened_Completed(object sender, EventArgs e)
         {
-            this.uslovie111 = true;
+            this.eyelidsOpen = true;
         }
 
         private void MainTimer_Tick(object sender, System.EventArgs e)
@@ -1057,7 +1057,7 @@ namespace eyeRelax
             this.SecondGrid.Visibility = System.Windows.Visibility.Collapsed;
         }
 
-        private void DA111_Completed(object sender, EventArgs e)
+        private void Around_Completed(object sender, EventArgs e)
         {
             SetProcessWorkingSetSize(System.Diagnostics.Process.GetCurrentProcess().Handle, -1, -1);
 
@@ -1195,7 +1195,7 @@ namespace eyeRelax
                 da4.Duration = timeTGlas1;
                 da4.PathGeometry = PathGeometryPosle;
                 da4.Source = PathAnimationSource.Y;
-                da4.Completed += DA111_Completed;
+                da4.Completed += Around_Completed;
                 if (this.typePanda == 2)
                 {
                     this.TranslateLeftGlass1.BeginAnimation(TranslateTransform.XProperty, da1, HandoffBehavior.SnapshotAndReplace);
@@ -1258,37 +1258,37 @@ namespace eyeRelax
             this.isMarguslstart = false;
             this.isLongMarguslstart = false;
             this.isleftrightuslstart = false;
-            this.DA111_Completed(null, null);
+            this.Around_Completed(null, null);
         }
 
-        private void DA15_Completed(object sender, EventArgs e)
+        private void UpDown_Completed(object sender, EventArgs e)
         {
             SetProcessWorkingSetSize(System.Diagnostics.Process.GetCurrentProcess().Handle, -1, -1);
             // Up/down exercise. leftrightusl flips each pass, and anim4 re-enters this method
             // every 0.8 s. Clearing isupdownuslstart stops it with the eyes left at their last
-            // offset. leftrightusl is shared with DA14_Completed.
+            // offset. leftrightusl is shared with LeftRight_Completed.
             if (this.isupdownuslstart)
             {
                 this.leftrightusl = !this.leftrightusl;
-                double left111 = 0;
-                double right111 = 0;
-                double left2454 = 0;
-                double right2454 = 0;
+                double leftX = 0;
+                double leftY = 0;
+                double rightX = 0;
+                double rightY = 0;
                 if (this.typePanda == 2)
                 {
                     if (this.leftrightusl)
                     {
-                        left111 = -10;
-                        right111 = -15;
-                        left2454 = 10;
-                        right2454 = -15;
+                        leftX = -10;
+                        leftY = -15;
+                        rightX = 10;
+                        rightY = -15;
                     }
                     else
                     {
-                        left111 = -10;
-                        right111 = 10;
-                        left2454 = 15;
-                        right2454 = 15;
+                        leftX = -10;
+                        leftY = 10;
+                        rightX = 15;
+                        rightY = 15;
                     }
                 }
                 else if (this.typePanda == 1)
@@ -1296,33 +1296,33 @@ namespace eyeRelax
                     // For typePanda 1 both eyes keep X at 0 and swing Y between -25 and 25.
                     if (this.leftrightusl)
                     {
-                        left111 = 0;
-                        right111 = -25;
-                        left2454 = 0;
-                        right2454 = -25;
+                        leftX = 0;
+                        leftY = -25;
+                        rightX = 0;
+                        rightY = -25;
                     }
                     else
                     {
-                        left111 = 0;
-                        right111 = 25;
-                        left2454 = 0;
-                        right2454 = 25;
+                        leftX = 0;
+                        leftY = 25;
+                        rightX = 0;
+                        rightY = 25;
                     }
                 }
                 TimeSpan timeTGlas34 = TimeSpan.FromSeconds(0.8);
                 DoubleAnimation anim1 = new DoubleAnimation();
                 anim1.Duration = timeTGlas34;
-                anim1.To = left2454 * koeficentZoom;
+                anim1.To = rightX * koeficentZoom;
                 DoubleAnimation anim2 = new DoubleAnimation();
                 anim2.Duration = timeTGlas34;
-                anim2.To = right2454 * koeficentZoom;
+                anim2.To = rightY * koeficentZoom;
                 DoubleAnimation anim3 = new DoubleAnimation();
                 anim3.Duration = timeTGlas34;
-                anim3.To = left111 * koeficentZoom;
+                anim3.To = leftX * koeficentZoom;
                 DoubleAnimation anim4 = new DoubleAnimation();
                 anim4.Duration = timeTGlas34;
-                anim4.Completed += DA15_Completed;
-                anim4.To = right111 * koeficentZoom;
+                anim4.Completed += UpDown_Completed;
+                anim4.To = leftY * koeficentZoom;
                 if (this.typePanda == 2)
                 {
                     this.TranslateRightGlass.BeginAnimation(TranslateTransform.XProperty, anim1, HandoffBehavior.SnapshotAndReplace);
@@ -1348,12 +1348,12 @@ namespace eyeRelax
             this.isMarguslstart = false;
             this.isLongMarguslstart = false;
             this.isleftrightuslstart = false;
-            this.DA15_Completed(null, null);
+            this.UpDown_Completed(null, null);
         }
 
-        private bool uslttt;
+        private bool jumpUp;
 
-        private void DA14_Completed(object sender, EventArgs e)
+        private void LeftRight_Completed(object sender, EventArgs e)
         {
             SetProcessWorkingSetSize(System.Diagnostics.Process.GetCurrentProcess().Handle, -1, -1);
             // Left/right exercise, driven by the same 0.8 s self-chaining pattern. For typePanda 1
@@ -1362,58 +1362,58 @@ namespace eyeRelax
             if (this.isleftrightuslstart)
             {
                 this.leftrightusl = !this.leftrightusl;
-                double left111 = 0;
-                double right111 = 0;
-                double left2454 = 0;
-                double right2454 = 0;
+                double leftX = 0;
+                double leftY = 0;
+                double rightX = 0;
+                double rightY = 0;
                 if (this.typePanda == 2)
                 {
                     if (this.leftrightusl)
                     {
-                        left111 = -50;
-                        right111 = 0;
-                        left2454 = 0;
-                        right2454 = 0;
+                        leftX = -50;
+                        leftY = 0;
+                        rightX = 0;
+                        rightY = 0;
                     }
                     else
                     {
-                        left111 = 0;
-                        right111 = 0;
-                        left2454 = 40;
-                        right2454 = 0;
+                        leftX = 0;
+                        leftY = 0;
+                        rightX = 40;
+                        rightY = 0;
                     }
                 }
                 else if (this.typePanda == 1)
                 {
                     if (this.leftrightusl)
                     {
-                        left111 = -40;
-                        right111 = 0;
-                        left2454 = -40;
-                        right2454 = 0;
+                        leftX = -40;
+                        leftY = 0;
+                        rightX = -40;
+                        rightY = 0;
                     }
                     else
                     {
-                        left111 = 30;
-                        right111 = 0;
-                        left2454 = 30;
-                        right2454 = 0;
+                        leftX = 30;
+                        leftY = 0;
+                        rightX = 30;
+                        rightY = 0;
                     }
                 }
                 TimeSpan timeTGlas34 = TimeSpan.FromSeconds(0.8);
                 DoubleAnimation anim1 = new DoubleAnimation();
                 anim1.Duration = timeTGlas34;
-                anim1.To = left2454 * koeficentZoom;
+                anim1.To = rightX * koeficentZoom;
                 DoubleAnimation anim2 = new DoubleAnimation();
                 anim2.Duration = timeTGlas34;
-                anim2.To = right2454 * koeficentZoom;
+                anim2.To = rightY * koeficentZoom;
                 DoubleAnimation anim3 = new DoubleAnimation();
                 anim3.Duration = timeTGlas34;
-                anim3.To = left111 * koeficentZoom;
+                anim3.To = leftX * koeficentZoom;
                 DoubleAnimation anim4 = new DoubleAnimation();
                 anim4.Duration = timeTGlas34;
-                anim4.Completed += DA14_Completed;
-                anim4.To = right111 * koeficentZoom;
+                anim4.Completed += LeftRight_Completed;
+                anim4.To = leftY * koeficentZoom;
                 if (this.typePanda == 2)
                 {
                     this.TranslateLeftGlass.BeginAnimation(TranslateTransform.XProperty, anim3, HandoffBehavior.SnapshotAndReplace);
@@ -1439,14 +1439,14 @@ namespace eyeRelax
             this.isMarguslstart = false;
             this.isLongMarguslstart = false;
             this.isleftrightuslstart = true;
-            this.DA14_Completed(null, null);
+            this.LeftRight_Completed(null, null);
         }
 
         private void Button_Click_4(object sender, System.Windows.RoutedEventArgs e)
         {
             this.isupdownuslstart = false;
             this.isAroundUslstart = false;
-            // Only the flag is set. The blink itself starts from DA_Completed on the next swing.
+            // Only the flag is set. The blink itself starts from Swing_Completed on the next swing.
             this.isMarguslstart = true;
             this.isLongMarguslstart = false;
             this.isleftrightuslstart = false;
@@ -1472,40 +1472,40 @@ namespace eyeRelax
 
         private void MainGrid_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            // A click starts a jump only when none is running. sultttCount is 0 only between
+            // A click starts a jump only when none is running. jumpCount is 0 only between
             // jumps.
-            if (this.sultttCount == 0)
+            if (this.jumpCount == 0)
             {
-                this.DA12_Completed(null, null);
+                this.Jump_Completed(null, null);
             }
         }
 
-        private int sultttCount = 0;
+        private int jumpCount = 0;
 
         /// <summary>
         /// Each call moves the face 10 units up or down in 0.08 s and chains itself. On the ninth
         /// call the counter passes 8, the face settles at 0 and the counter resets. That gives 8
         /// bounces, about 0.7 s in all.
         /// </summary>
-        private void DA12_Completed(object sender, EventArgs e)
+        private void Jump_Completed(object sender, EventArgs e)
         {
             SetProcessWorkingSetSize(System.Diagnostics.Process.GetCurrentProcess().Handle, -1, -1);
-            this.uslttt = !this.uslttt;
-            this.sultttCount++;
+            this.jumpUp = !this.jumpUp;
+            this.jumpCount++;
             TimeSpan timeTGlasJump = TimeSpan.FromSeconds(0.08);
-            if (this.sultttCount > 8)
+            if (this.jumpCount > 8)
             {
-                this.sultttCount = 0;
+                this.jumpCount = 0;
                 DoubleAnimation dalook = new DoubleAnimation();
                 dalook.Duration = timeTGlasJump;
                 dalook.To = 0;
                 this.TranslateFace.BeginAnimation(TranslateTransform.YProperty, dalook, HandoffBehavior.SnapshotAndReplace);
             }
-            else if (this.uslttt)
+            else if (this.jumpUp)
             {
                 DoubleAnimation dalook = new DoubleAnimation();
                 dalook.Duration = timeTGlasJump;
-                dalook.Completed += DA12_Completed;
+                dalook.Completed += Jump_Completed;
                 dalook.To = 10 * koeficentZoom;
                 this.TranslateFace.BeginAnimation(TranslateTransform.YProperty, dalook, HandoffBehavior.SnapshotAndReplace);
             }
@@ -1513,7 +1513,7 @@ namespace eyeRelax
             {
                 DoubleAnimation dalook = new DoubleAnimation();
                 dalook.Duration = timeTGlasJump;
-                dalook.Completed += DA12_Completed;
+                dalook.Completed += Jump_Completed;
                 dalook.To = -10 * koeficentZoom;
                 this.TranslateFace.BeginAnimation(TranslateTransform.YProperty, dalook, HandoffBehavior.SnapshotAndReplace);
             }
