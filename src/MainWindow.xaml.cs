@@ -159,11 +159,11 @@ namespace eyeRelax
             
             this.stepTime = 0;
 
-            System.Windows.Threading.DispatcherTimer mainTimer888_1 = new System.Windows.Threading.DispatcherTimer();
-            mainTimer888_1.Interval = new TimeSpan(0, 1, 0);
+            System.Windows.Threading.DispatcherTimer idleTimer = new System.Windows.Threading.DispatcherTimer();
+            idleTimer.Interval = new TimeSpan(0, 1, 0);
 
-            mainTimer888_1.Tick += MainTimer8881_Tick;
-            mainTimer888_1.Start();
+            idleTimer.Tick += IdleTimer_Tick;
+            idleTimer.Start();
 
             timerStart();
 
@@ -171,17 +171,17 @@ namespace eyeRelax
             // after start, and Save is called on it.
             if (firstRun)
             {
-                this.mainTimer888 = new System.Windows.Threading.DispatcherTimer();
-                mainTimer888.Interval = new TimeSpan(0, 0, 1);
-                this.mainTimer888.Tick += MainTimer888_Tick;
-                mainTimer888.Start();
+                this.firstRunTimer = new System.Windows.Threading.DispatcherTimer();
+                firstRunTimer.Interval = new TimeSpan(0, 0, 1);
+                this.firstRunTimer.Tick += FirstRunTimer_Tick;
+                firstRunTimer.Start();
             }
 
             MyNotifyIcon.ShowBalloonTip(10000, "Внимание!", "Я запустился.", Forms.ToolTipIcon.Info);
             SetProcessWorkingSetSize(System.Diagnostics.Process.GetCurrentProcess().Handle, -1, -1);
         }
 
-        System.Windows.Threading.DispatcherTimer mainTimer888;
+        System.Windows.Threading.DispatcherTimer firstRunTimer;
 
         readonly MouseKeyboardActivityMonitor.KeyboardHookListener m_KeyboardHookManager;
         readonly MouseKeyboardActivityMonitor.MouseHookListener m_MouseHookManager;
@@ -192,7 +192,7 @@ namespace eyeRelax
         /// Runs once a minute for the whole session. After minuteAdd minutes without input it
         /// pauses the break and reminder timers but keeps running itself.
         /// </summary>
-        private void MainTimer8881_Tick(object sender, System.EventArgs e)
+        private void IdleTimer_Tick(object sender, System.EventArgs e)
         {
             if (!this.timerStopPeriod)
             {
@@ -221,11 +221,11 @@ namespace eyeRelax
         /// <summary>
         /// One-shot: it stops itself on the first tick.
         /// </summary>
-        private void MainTimer888_Tick(object sender, System.EventArgs e)
+        private void FirstRunTimer_Tick(object sender, System.EventArgs e)
         {
-            if (this.mainTimer888 != null)
+            if (this.firstRunTimer != null)
             {
-                this.mainTimer888.Stop();
+                this.firstRunTimer.Stop();
             }
             MenuSettings_Click(null, null);
             if (this.win != null)
@@ -234,7 +234,7 @@ namespace eyeRelax
             }
         }
 
-        private System.Windows.Threading.DispatcherTimer timer111;
+        private System.Windows.Threading.DispatcherTimer reminderTimer;
         private int timerCurent;
 
         private void M_MouseHookManager_MouseDown(object sender, Forms.MouseEventArgs e)
@@ -367,26 +367,26 @@ namespace eyeRelax
                 this.TextSec.Text = this.timeNapominaniePereriv.ToString();
                 // A reminder can arrive while an earlier countdown is still running. Stopping it
                 // first keeps two timers from decrementing the same text.
-                if (this.timer111 != null)
+                if (this.reminderTimer != null)
                 {
-                    this.timer111.Stop();
+                    this.reminderTimer.Stop();
                 }
-                this.timer111 = new System.Windows.Threading.DispatcherTimer();
-                this.timer111.Interval = new TimeSpan(0, 0, 1);
-                this.timer111.Tick += Timer111_Tick;
-                this.timer111.Start();
+                this.reminderTimer = new System.Windows.Threading.DispatcherTimer();
+                this.reminderTimer.Interval = new TimeSpan(0, 0, 1);
+                this.reminderTimer.Tick += ReminderTimer_Tick;
+                this.reminderTimer.Start();
             }
         }
 
-        private void Timer111_Tick(object sender, System.EventArgs e)
+        private void ReminderTimer_Tick(object sender, System.EventArgs e)
         {
             double seconds = Convert.ToDouble(this.TextSec.Text);
             seconds--;
             if (seconds < 0)
             {
-                if (this.timer111 != null)
+                if (this.reminderTimer != null)
                 {
-                    this.timer111.Stop();
+                    this.reminderTimer.Stop();
                 }
             }
             if (seconds < 0)
@@ -1037,9 +1037,9 @@ namespace eyeRelax
 
         private void Button_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            if (this.timer111 != null)
+            if (this.reminderTimer != null)
             {
-                this.timer111.Stop();
+                this.reminderTimer.Stop();
             }
             if (this.mainTimer != null)
             {
@@ -1532,9 +1532,9 @@ namespace eyeRelax
 
         private void CancelUvedomlanie_Click(object sender, RoutedEventArgs e)
         {
-            if (this.timer111 != null)
+            if (this.reminderTimer != null)
             {
-                this.timer111.Stop();
+                this.reminderTimer.Stop();
             }
             if (this.mainTimer != null)
             {
@@ -1550,9 +1550,9 @@ namespace eyeRelax
 
         private void PerenosUvedomlanie_Click(object sender, RoutedEventArgs e)
         {
-            if (this.timer111 != null)
+            if (this.reminderTimer != null)
             {
-                this.timer111.Stop();
+                this.reminderTimer.Stop();
             }
             if (this.mainTimer != null)
             {

@@ -13,7 +13,7 @@ namespace eyeRelax
     /// </summary>
     public partial class Window1 : Window
     {
-        DispatcherTimer mainTimer888;
+        DispatcherTimer countdownTimer;
 
         public Window1()
         {
@@ -108,15 +108,15 @@ namespace eyeRelax
                     TimeTillPereriv1Check(obj);
                     
                     // This first tick fills in the text at once instead of a second later.
-                    MainTimer888_Tick(null, null);
+                    CountdownTimer_Tick(null, null);
                     // The previous timer is stopped before being replaced, so only one ticks.
-                    if (mainTimer888 != null)
-                        mainTimer888.Stop();
+                    if (countdownTimer != null)
+                        countdownTimer.Stop();
 
-                    mainTimer888 = new DispatcherTimer();
-                    mainTimer888.Interval = new TimeSpan(0, 0, 1);
-                    mainTimer888.Tick += MainTimer888_Tick;
-                    mainTimer888.Start();
+                    countdownTimer = new DispatcherTimer();
+                    countdownTimer.Interval = new TimeSpan(0, 0, 1);
+                    countdownTimer.Tick += CountdownTimer_Tick;
+                    countdownTimer.Start();
                     return;
                 }
             }
@@ -138,7 +138,7 @@ namespace eyeRelax
                 TimeTillPereriv1.Text = "";
         }
 
-        private void MainTimer888_Tick(object sender, EventArgs e)
+        private void CountdownTimer_Tick(object sender, EventArgs e)
         {
             MainWindow obj = Owner as MainWindow;
             if (!obj.timerStopPeriod)
@@ -294,9 +294,9 @@ namespace eyeRelax
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            if (mainTimer888 != null)
+            if (countdownTimer != null)
             {
-                mainTimer888.Stop();
+                countdownTimer.Stop();
             }
 
             string path = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\PandaRelax";
