@@ -155,7 +155,7 @@ namespace eyeRelax
             this.m_MouseHookManager = new MouseHookListener(new GlobalHooker());
             this.m_MouseHookManager.Enabled = true;
             // Bound to MouseMove, so any pointer movement counts as activity, not just clicks.
-            this.m_MouseHookManager.MouseMove += M_MouseHookManager_MouseDown;
+            this.m_MouseHookManager.MouseMove += M_MouseHookManager_MouseMove;
             
             this.stepTime = 0;
 
@@ -237,14 +237,14 @@ namespace eyeRelax
         private System.Windows.Threading.DispatcherTimer reminderTimer;
         private int timerCurent;
 
-        private void M_MouseHookManager_MouseDown(object sender, Forms.MouseEventArgs e)
+        private void M_MouseHookManager_MouseMove(object sender, Forms.MouseEventArgs e)
         {
-            this.PeridStop();
+            this.OnUserInput();
         }
 
         private void M_KeyboardHookManager_KeyDown(object sender, Forms.KeyEventArgs e)
         {
-            this.PeridStop();
+            this.OnUserInput();
         }
 
         /// <summary>
@@ -252,7 +252,7 @@ namespace eyeRelax
         /// stamps the time. After a pause, the count toward the long break is dropped and all
         /// timers restart with full intervals.
         /// </summary>
-        private void PeridStop()
+        private void OnUserInput()
         {
             if (!this.timerStopPeriod)
             {
@@ -267,7 +267,7 @@ namespace eyeRelax
         }
 
         /// <summary>
-        /// Sleep is treated like idleness. On resume PeridStop runs as if input had arrived,
+        /// Sleep is treated like idleness. On resume OnUserInput runs as if input had arrived,
         /// restarting full intervals.
         /// </summary>
         private void SystemEvents_PowerModeChanged(object sender, Microsoft.Win32.PowerModeChangedEventArgs e)
@@ -286,7 +286,7 @@ namespace eyeRelax
             }
             else if (e.Mode == Microsoft.Win32.PowerModes.Resume)
             {
-                this.PeridStop();
+                this.OnUserInput();
             }
         }
 
@@ -987,7 +987,7 @@ namespace eyeRelax
                 this.SecondGrid.Visibility = System.Windows.Visibility.Collapsed;
                 // Timers are restarted only after a long break, since the long-break branch reset
                 // stepTime to 0 and stopped them. After a short break the break timer is still
-                // running. While paused, PeridStop restarts them on the next input instead.
+                // running. While paused, OnUserInput restarts them on the next input instead.
                 if (this.stepTime == 0 && !this.timerStopPeriod)
                 {
                     this.timerStart();
