@@ -118,13 +118,13 @@ namespace eyeRelax
             // here.
             if (settings.Length >= 9)
             {
-                this.uslPereriv = settings[0] == "0" ? false : true;
+                this.uslPereriv = settings[0] != "0";
                 this.timePereriv = Convert.ToInt32(settings[1]);
                 this.timePererivTime = Convert.ToInt32(settings[2]);
-                this.uslKorPereriv = settings[3] == "0" ? false : true;
+                this.uslKorPereriv = settings[3] != "0";
                 this.timeKorPereriv = Convert.ToInt32(settings[4]);
                 this.timeKorPererivTime = Convert.ToInt32(settings[5]);
-                this.uslNapominaniePereriv = settings[6] == "0" ? false : true;
+                this.uslNapominaniePereriv = settings[6] != "0";
                 this.timeNapominaniePereriv = Convert.ToInt32(settings[7]);
                 this.typePanda = Convert.ToInt32(settings[8]);
             }
@@ -597,7 +597,7 @@ namespace eyeRelax
                 da.DecelerationRatio = 0.15;
                 this.RotateYazik.BeginAnimation(RotateTransform.AngleProperty, da, HandoffBehavior.SnapshotAndReplace);
 
-                DoubleAnimation dalu1 = new DoubleAnimation((double)chislo, timeT);
+                DoubleAnimation dalu1 = new DoubleAnimation(chislo, timeT);
                 dalu1.AccelerationRatio = 0.35;
                 dalu1.DecelerationRatio = 0.35;
                 this.RotateLeftUho.BeginAnimation(RotateTransform.AngleProperty, dalu1, HandoffBehavior.SnapshotAndReplace);
@@ -612,17 +612,17 @@ namespace eyeRelax
                 danos.DecelerationRatio = 0.15;
                 this.RotateNos.BeginAnimation(RotateTransform.AngleProperty, danos, HandoffBehavior.SnapshotAndReplace);
 
-                DoubleAnimation dalg1 = new DoubleAnimation((double)chislo, timeT);
+                DoubleAnimation dalg1 = new DoubleAnimation(chislo, timeT);
                 dalg1.AccelerationRatio = 0.15;
                 dalg1.DecelerationRatio = 0.15;
                 this.RotateLeftGlass.BeginAnimation(RotateTransform.AngleProperty, dalg1, HandoffBehavior.SnapshotAndReplace);
 
-                DoubleAnimation dalg2 = new DoubleAnimation((double)chislo, timeT);
+                DoubleAnimation dalg2 = new DoubleAnimation(chislo, timeT);
                 dalg2.AccelerationRatio = 0.15;
                 dalg2.DecelerationRatio = 0.15;
                 this.RotateRightGlass.BeginAnimation(RotateTransform.AngleProperty, dalg2, HandoffBehavior.SnapshotAndReplace);
 
-                DoubleAnimation da3 = new DoubleAnimation((double)chislo, timeT);
+                DoubleAnimation da3 = new DoubleAnimation(chislo, timeT);
                 // chislo changes sign after da3 has taken its value, so the next swing goes the
                 // other way. Example: chislo -1 sends the face to -1°, and the next
                 // Swing_Completed sends it to +1°.
@@ -792,7 +792,7 @@ namespace eyeRelax
                 da.DecelerationRatio = 0.15;
                 this.RotateYazik.BeginAnimation(RotateTransform.AngleProperty, da, HandoffBehavior.SnapshotAndReplace);
 
-                DoubleAnimation dalu1 = new DoubleAnimation((double)chislo, timeT);
+                DoubleAnimation dalu1 = new DoubleAnimation(chislo, timeT);
                 dalu1.AccelerationRatio = 0.35;
                 dalu1.DecelerationRatio = 0.35;
                 this.RotateLeftUho.BeginAnimation(RotateTransform.AngleProperty, dalu1, HandoffBehavior.SnapshotAndReplace);
@@ -807,17 +807,17 @@ namespace eyeRelax
                 danos.DecelerationRatio = 0.15;
                 this.RotateNos.BeginAnimation(RotateTransform.AngleProperty, danos, HandoffBehavior.SnapshotAndReplace);
 
-                DoubleAnimation dalg1 = new DoubleAnimation((double)chislo, timeT);
+                DoubleAnimation dalg1 = new DoubleAnimation(chislo, timeT);
                 dalg1.AccelerationRatio = 0.15;
                 dalg1.DecelerationRatio = 0.15;
                 this.RotateLeftGlass.BeginAnimation(RotateTransform.AngleProperty, dalg1, HandoffBehavior.SnapshotAndReplace);
 
-                DoubleAnimation dalg2 = new DoubleAnimation((double)chislo, timeT);
+                DoubleAnimation dalg2 = new DoubleAnimation(chislo, timeT);
                 dalg2.AccelerationRatio = 0.15;
                 dalg2.DecelerationRatio = 0.15;
                 this.RotateRightGlass.BeginAnimation(RotateTransform.AngleProperty, dalg2, HandoffBehavior.SnapshotAndReplace);
 
-                DoubleAnimation da3 = new DoubleAnimation((double)chislo, timeT);
+                DoubleAnimation da3 = new DoubleAnimation(chislo, timeT);
                 chislo = -chislo;
 
                 da3.AccelerationRatio = 0.35;
