@@ -635,16 +635,16 @@ namespace eyeRelax
 
                 // Formats seconds as mm:ss. Example: 300 gives "05:00" and 20 gives "00:20".
                 // Minutes above 99 print three digits.
-                int vv = 0;
-                int dd = this.timerCurent;
-                while (dd >= 60)
+                int minutes = 0;
+                int seconds = this.timerCurent;
+                while (seconds >= 60)
                 {
-                    vv++;
-                    dd -= 60;
+                    minutes++;
+                    seconds -= 60;
                 }
 
-                string secondsText = dd.ToString().Length == 1 ? "0" + dd.ToString() : dd.ToString();
-                string minutesText = vv.ToString().Length == 1 ? "0" + vv.ToString() : vv.ToString();
+                string secondsText = seconds.ToString().Length == 1 ? "0" + seconds.ToString() : seconds.ToString();
+                string minutesText = minutes.ToString().Length == 1 ? "0" + minutes.ToString() : minutes.ToString();
 
                 this.TextBlock1.Text = minutesText + ":" + secondsText;
 
@@ -996,16 +996,16 @@ namespace eyeRelax
             }
             else
             {
-                int vv = 0;
-                int dd = this.timerCurent;
-                while (dd >= 60)
+                int minutes = 0;
+                int seconds = this.timerCurent;
+                while (seconds >= 60)
                 {
-                    vv++;
-                    dd -= 60;
+                    minutes++;
+                    seconds -= 60;
                 }
 
-                string secondsText = dd.ToString().Length == 1 ? "0" + dd.ToString() : dd.ToString();
-                string minutesText = vv.ToString().Length == 1 ? "0" + vv.ToString() : vv.ToString();
+                string secondsText = seconds.ToString().Length == 1 ? "0" + seconds.ToString() : seconds.ToString();
+                string minutesText = minutes.ToString().Length == 1 ? "0" + minutes.ToString() : minutes.ToString();
 
                 this.TextBlock1.Text = minutesText + ":" + secondsText;
             }
